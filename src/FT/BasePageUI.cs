@@ -1,0 +1,11 @@
+using System.Web.UI;
+
+namespace FT
+{
+    /// <summary>
+    /// The base of the site's pages
+    /// </summary>
+    public class BasePageUI : Page
+    {
+    }
+}

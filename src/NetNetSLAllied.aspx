@@ -1,0 +1,5 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="NetNetSL.Web.NetNetSLAllied" %>
+<html>
+<body>
+</body>
+</html>
