@@ -409,7 +409,7 @@ namespace NetNetSL.Web
                             try
                             {
                                 WebRequest trackRequest = WebRequest.Create(ConfigManager.LIVEZILLA_SUPPORT_URL + "/server.php?request=track&output=jcrpt&nse=\"" + new Random().Next());
-                                trackRequest.GetResponse();
+                                trackRequest.GetResponse().Close();
                             }
                             catch (Exception)
                             {

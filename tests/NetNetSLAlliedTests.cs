@@ -1,5 +1,7 @@
+using System;
 using System.IO;
 using System.Net;
+using System.Text;
 using System.Web;
 using Xunit;
 
@@ -78,6 +80,36 @@ namespace NetNetSL.Tests
             Assert.StartsWith(sStart + "request=", sLocation);
             string sPlain = Site.Decrypt(HttpUtility.ParseQueryString(sLocation.Substring(sStart.Length))["request"]);
             Assert.Matches("^" + sPattern.Replace("*", ".*") + "$", sPlain);
+        }
+
+        [Fact]
+        public void LiveSupportHandsTheUserToTheChatWhenAnOperatorIsOnline()
+        {
+            string sChatUrl = Site.Setting("LIVEZILLA_SUPPORT_URL") + "/chat.php";
+            for (int nRequest = 0; nRequest < 3; nRequest++)
+            {
+                string sLocation = new Site().Get("MenuId=2000&" + Site.Login).Item2;
+
+                Assert.StartsWith(sChatUrl + "?", sLocation);
+                var oQuery = HttpUtility.ParseQueryString(new Uri(sLocation).Query);
+                Assert.Equal("DLR1", Encoding.UTF8.GetString(Convert.FromBase64String(oQuery["en"])));
+                Assert.Equal("usr1@example.com", Encoding.UTF8.GetString(Convert.FromBase64String(oQuery["ee"])));
+            }
+        }
+
+        [Fact]
+        public void LiveSupportOpensTheBareChatWhenNoOperatorIsOnline()
+        {
+            string sStatusPath = Path.Combine(Site.Root, "stubs", "ChatStatus.txt");
+            File.WriteAllText(sStatusPath, "2");
+            try
+            {
+                Assert.Equal(Site.Setting("LIVEZILLA_SUPPORT_URL") + "/chat.php", new Site().Get("MenuId=2000&" + Site.Login).Item2);
+            }
+            finally
+            {
+                File.WriteAllText(sStatusPath, "0\n");
+            }
         }
 
         [Theory]

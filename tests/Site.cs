@@ -40,11 +40,19 @@ namespace NetNetSL.Tests
         }
 
         /// <summary>
+        /// Gives a setting of the site's Web.config
+        /// </summary>
+        public static string Setting(string sName)
+        {
+            return XDocument.Load(Path.Combine(Root, "src", "Web.config")).Root.Element("appSettings").Elements("add").First(oAdd => (string)oAdd.Attribute("key") == sName).Attribute("value").Value;
+        }
+
+        /// <summary>
         /// Decrypts the request= parameter of a payment gateway link with the site's key from Web.config
         /// </summary>
         public static string Decrypt(string sRequest)
         {
-            string sKey = XDocument.Load(Path.Combine(Root, "src", "Web.config")).Root.Element("appSettings").Elements("add").First(oAdd => (string)oAdd.Attribute("key") == "QUERYSTRING_ENCRYPTION_KEY").Attribute("value").Value;
+            string sKey = Setting("QUERYSTRING_ENCRYPTION_KEY");
             byte[] arrRequest = Convert.FromBase64String(sRequest);
             using (Aes oAes = Aes.Create())
             {
