@@ -382,17 +382,19 @@ namespace NetNetSL.Web
                             try
                             {
                                 WebRequest statusRequest = WebRequest.Create(ConfigManager.LIVEZILLA_SUPPORT_URL + "/docs/ChatStatus.php");
-                                HttpWebResponse statusResponse = (HttpWebResponse)statusRequest.GetResponse();
-                                Stream responseStream = statusResponse.GetResponseStream();
-                                StreamReader responseReader = new StreamReader(responseStream);
-                                sChatStatus = responseReader.ReadToEnd();
-                                if (responseStream != null)
+                                using (HttpWebResponse statusResponse = (HttpWebResponse)statusRequest.GetResponse())
                                 {
-                                    responseStream.Close();
-                                }
-                                if (responseReader != null)
-                                {
-                                    responseReader.Close();
+                                    Stream responseStream = statusResponse.GetResponseStream();
+                                    StreamReader responseReader = new StreamReader(responseStream);
+                                    sChatStatus = responseReader.ReadToEnd();
+                                    if (responseStream != null)
+                                    {
+                                        responseStream.Close();
+                                    }
+                                    if (responseReader != null)
+                                    {
+                                        responseReader.Close();
+                                    }
                                 }
                             }
                             catch (Exception)
@@ -403,7 +405,7 @@ namespace NetNetSL.Web
                             if (sChatStatus == "0")
                             {
                                 FT.Base64Encoder encoder = new FT.Base64Encoder();
-                                sPageLink = sPageLink + "?en=" + encoder.GetEncodedString(nnUser.UserName) + "&ee=" + encoder.GetEncodedString(sEmailId) + "&amp;mp=1";
+                                sPageLink = sPageLink + "?en=" + encoder.GetEncodedString(nnUser.UserName) + "&ee=" + encoder.GetEncodedString(sEmailId) + "&mp=1";
                             }
 
                             try
@@ -671,7 +673,7 @@ namespace NetNetSL.Web
                     arrQueryString = null;
                     if (arrQueryStrings[iLoop] != string.Empty && arrQueryStrings[iLoop].Contains("="))
                     {
-                        arrQueryString = arrQueryStrings[iLoop].Split('=');
+                        arrQueryString = arrQueryStrings[iLoop].Split(new char[] { '=' }, 2);
                         normalGatewayQueryString.Add(arrQueryString[0], HttpUtility.UrlEncode(arrQueryString[1], Encoding.Default));
                     }
                 }
