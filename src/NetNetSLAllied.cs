@@ -143,7 +143,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -163,7 +163,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -179,7 +179,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -196,7 +196,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -237,7 +237,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -278,7 +278,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -297,7 +297,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -317,7 +317,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -350,7 +350,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + sProduct);
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
@@ -427,7 +427,7 @@ namespace NetNetSL.Web
                             sQueryString += ("&UserCode=" + sUserCode);
                             sQueryString += ("&GroupId=" + sGroupId.Trim());
                             sQueryString += ("&Product=" + "NetNet");
-                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(((User)nnUser).UserId, ((User)nnUser).GroupId, 0));
+                            sQueryString += ("&Key=" + CommonMethods.GetSessionId(nnUser.UserId, nnUser.GroupId, 0));
                             sQueryString += ("&OCTokenID=" + OCToken);
                             sQueryString += ("&DealerCode=" + sUserCode);
                             sQueryString += ("&GroupCode=" + sGroupCode);
