@@ -465,7 +465,6 @@ namespace NetNetSL.Web
 
         private string GetBankPageQueryString(string sUserId, string sGroupId, string sManagerId, NameValueCollection queryString)
         {
-            string sFinalEncryptedGatewayQueryString = string.Empty;
             string sQueryString = string.Empty;
             string sBankId = string.Empty;
             string sAgencyId = string.Empty;
@@ -644,10 +643,7 @@ namespace NetNetSL.Web
             }
 
 
-            sFinalEncryptedGatewayQueryString = GetEncryptedPGQueryString(sQueryString);
-            sQueryString = sFinalEncryptedGatewayQueryString;
-
-            return sQueryString;
+            return GetEncryptedPGQueryString(sQueryString);
         }
 
 
